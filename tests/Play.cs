@@ -31,7 +31,7 @@ public abstract class Play
     {
         Load("MainMenu");
         Find<MainMenuController>("MenuController").BtnArcadeAction();
-        Host.Advance(0.02f);
+        Host.Advance(0.04f);
         return Find<GameController>("GameCtrl");
     }
 }
