@@ -90,7 +90,7 @@ namespace UnityEngine.AI
     // Moves its object straight toward the destination; no navigation mesh.
     public class NavMeshAgent : Behaviour
     {
-        private Vector3? destination;
+        internal Vector3? destination;
         public float speed { get; set; } = 3.5f;
         public Vector3 velocity { get; set; }
         public bool isStopped { get; set; }

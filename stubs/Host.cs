@@ -59,6 +59,7 @@ namespace UnityEngine
         public static (int width, int height, bool fullScreen) Resolution => (Screen.width, Screen.height, Screen.fullScreen);
         public static bool Active(GameObject target) => target.active;
         public static int Plays(AudioSource source) => source.plays;
+        public static Vector3? Destination(UnityEngine.AI.NavMeshAgent agent) => agent.destination;
         public static bool Playing(ParticleSystem particles) => particles.playing;
 
         // Photon's other clients: a room on the server's list, a player entering the current room,

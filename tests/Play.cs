@@ -24,6 +24,8 @@ public abstract class Play
 
     protected static GameObject Named(string name) => Scenes.Named[name];
 
+    protected static void Near(Vector3 expected, Vector3 actual) => Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+
     protected static T Field<T>(object target, string field) => (T)Scenes.Field(target, field);
 
     // "MainMenu", then the Arcade button: the offline match in "Main".
