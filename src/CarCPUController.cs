@@ -193,13 +193,13 @@ public class CarCPUController : MonoBehaviour
 
     private void TargetReached()
     {
-        if (gameController.IsGameOver || Target == null || !Agent.enabled)
+        if (Target == null || !Agent.enabled)
         {
             return;
         }
         // The 0.30 radius is tighter than the 0.5 jump radius, so within 0.30 the car heads for
-        // the goal.
-        if (Vector3.Distance(transform.position, Target.transform.position) < 0.30f)
+        // the goal; once the match is over, FollowBall stops the agent.
+        if (!gameController.IsGameOver && Vector3.Distance(transform.position, Target.transform.position) < 0.30f)
         {
             Agent.SetDestination(new Vector3(GoalTarget.transform.position.x, 0, GoalTarget.transform.position.z));
         }
