@@ -17,7 +17,7 @@ public abstract class Play
     protected static void Load(string scene)
     {
         SceneManager.LoadScene(scene);
-        Host.Advance(0.02f);
+        Host.Advance(0.04f);
     }
 
     protected static T Find<T>(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<T>();
