@@ -250,7 +250,8 @@ public class GameController : MonoBehaviourPunCallbacks
                 }
                 else 
                 {
-                    pos = PhotonNetwork.CurrentRoom.MaxPlayers;
+                    // The new car takes the slot after the cars already there (0 to 5).
+                    pos = count;
                 }
 
                 GameObject go = new GameObject();
