@@ -54,12 +54,12 @@ static class Program
         Say("The ball enters goal B");
         Host.Send(Scenes.Named["GoalB"], "OnTriggerEnter", ball);
         Run(0.02f);
-        for (int minute = 0; minute < 5; minute++)
+        while (!game.IsGameOver)
         {
+            Run(Math.Min(60, game.TimeInSeconds + 0.1f));
             Say("Clock " + game.TextGameTime.text);
-            Run(60);
         }
-        Run(16);
+        Run(15.1f);
 
         Say("Online pressed");
         var menu = Find<MainMenuController>("MenuController");
@@ -84,6 +84,7 @@ static class Program
         Say("Start pressed");
         FindAll<RoomItemController>().First(r => r.MyItemInfo.TypeItem == TypeItemInfo.CREATE).StartGame();
         Run(0.02f);
+        Say("Rival's car comes in");
         Host.InstantiateOther("CarBlue", new Vector3(0, 0.05f, 4.63f), Quaternion.Euler(new Vector3(0, 180, 0)));
         Run(4);
         Say("The ball enters goal A");

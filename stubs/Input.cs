@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public enum KeyCode { LeftControl, Space, U, R }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began }
 
     public struct Touch
     {
