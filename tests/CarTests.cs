@@ -15,8 +15,6 @@ public class CarTests : Play
         body = car.GetComponent<Rigidbody>();
     }
 
-    static void Step() => Host.Advance(0.02f);
-
     WheelCollider Wheel(string name) => Field<WheelCollider>(car, name + "WheelCollider");
 
     Text HudText => GameObject.FindGameObjectWithTag("UIPlayer").transform.GetChild(1).GetChild(0).GetComponent<Text>();

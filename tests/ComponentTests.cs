@@ -4,8 +4,6 @@ using Xunit;
 // Components of no named scene, each on an object of its own as a scene would hold it.
 public class ComponentTests : Play
 {
-    static void Step() => Host.Advance(0.02f);
-
     static CarArcadeController ArcadeCar(out Rigidbody body)
     {
         var ground = new GameObject { layer = 8 };

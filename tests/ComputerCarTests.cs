@@ -11,8 +11,6 @@ public class ComputerCarTests : Play
     CarCPUController Cpu => game.Car4.GetComponent<CarCPUController>();
     NavMeshAgent Agent => game.Car4.GetComponent<NavMeshAgent>();
 
-    static void Step() => Host.Advance(0.02f);
-
     [Fact]
     public void ChasesTheBallJumpsAtItThenHeadsForGoal()
     {

@@ -17,8 +17,6 @@ public class MenuTests : Play
         online = Find<OnlineManager>("OnlineManager");
     }
 
-    static void Step() => Host.Advance(0.02f);
-
     string Status => menu.OnlineStatus.text;
 
     void Connect()

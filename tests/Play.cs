@@ -20,6 +20,8 @@ public abstract class Play
         Host.Advance(0.04f);
     }
 
+    protected static void Step() => Host.Advance(0.02f);
+
     protected static T Find<T>(string tag) => GameObject.FindGameObjectWithTag(tag).GetComponent<T>();
 
     protected static GameObject Named(string name) => Scenes.Named[name];
