@@ -1,7 +1,6 @@
 // Host side of the Unity engine and Photon PUN stand-ins (not the real ones): what Unity's player,
 // its scene files and the other Photon clients do. The example and the tests call these.
 using System;
-using System.Linq;
 using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine.EventSystems;
