@@ -110,8 +110,7 @@ namespace Photon.Pun
             var due = callbacks;
             callbacks = new List<Action<MonoBehaviourPunCallbacks>>();
             foreach (var callback in due)
-                foreach (var c in Engine.objects.Where(o => !o.destroyed && o.activeInHierarchy).ToList()
-                             .SelectMany(o => o.components.OfType<MonoBehaviourPunCallbacks>().Where(b => b.enabled).ToList()))
+                foreach (var c in Engine.Behaviours(Engine.objects.ToList()).OfType<MonoBehaviourPunCallbacks>())
                 {
                     try { callback(c); }
                     catch (Exception e) { Console.Error.WriteLine(e); }
