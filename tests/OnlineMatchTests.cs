@@ -17,11 +17,12 @@ public class OnlineMatchTests : Play
         return online;
     }
 
-    // A client that joins a room of maxPlayers where cars already stand in slots 0 to cars - 1.
+    // A client that joins a room of maxPlayers where cars already stand in slots 0 to cars - 1;
+    // the master's ball is there before the client's GameController starts.
     static GameController Join(byte maxPlayers, int cars)
     {
         var online = Lobby();
-        Host.OpenRoom("Room", maxPlayers, (byte)cars);
+        Host.OpenRoom("Room", maxPlayers, (byte)System.Math.Max(cars, 1));
         online.JoinGame("Room");
         Host.Advance(0.02f);
         PhotonNetwork.LoadLevel("Match");
@@ -78,15 +79,9 @@ public class OnlineMatchTests : Play
     [Fact]
     public void JoiningClientRetriesUntilACarExistsThenTakesTheNextSlot()
     {
-        var online = Lobby();
-        Host.OpenRoom("Six", 6, 1);
-        online.JoinGame("Six");
-        Host.Advance(0.02f);
-        PhotonNetwork.LoadLevel("Match");
-        Host.Advance(0.02f);
-        var ball = Host.InstantiateOther("NetworkBall", Ball, Quaternion.identity);
-        Host.Advance(0.5f);
-        var game = Find<GameController>("GameCtrl");
+        var game = Join(6, 0);
+        var ball = GameObject.FindGameObjectWithTag("Ball");
+        Host.Advance(0.48f);
         Assert.Empty(GameObject.FindGameObjectsWithTag("Car"));
         Assert.Same(ball, game.Ball);
 
