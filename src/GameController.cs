@@ -256,12 +256,13 @@ public class GameController : MonoBehaviourPunCallbacks
 
                 GameObject go = new GameObject();
 
-                // Once at least half the room already has cars, the new car joins blue at slot 3
-                // and is turned 180 degrees about Y to face the other way; with MaxPlayers 4 that
-                // happens from the second car on.
+                // Once at least half the room already has cars, the new car joins blue in the slots
+                // from 3 on and is turned 180 degrees about Y to face the other way; with MaxPlayers
+                // 4 that happens from the third car on.
                 if (count >= (PhotonNetwork.CurrentRoom.MaxPlayers / 2))
                 {
-                    go = PhotonNetwork.Instantiate(CarPrefabBlue.name, CarsPositions[3], Quaternion.identity, 0);
+                    pos = 3 + pos - PhotonNetwork.CurrentRoom.MaxPlayers / 2;
+                    go = PhotonNetwork.Instantiate(CarPrefabBlue.name, CarsPositions[pos], Quaternion.identity, 0);
                     go.transform.eulerAngles = new Vector3(go.transform.eulerAngles.x, 180, go.transform.eulerAngles.z);
                     go.GetComponent<CarController>().MyTeam = Team.BLUE;
                     MyTeam = Team.BLUE;
@@ -353,12 +354,12 @@ public class GameController : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
-    /// Once the clock reaches 00:00, this ends the match a single time; IsGameOver then stops both
-    /// the clock and further scoring.
+    /// The clock runs only once the countdown has started the game. Once it reaches 00:00, this ends
+    /// the match a single time; IsGameOver then stops both the clock and further scoring.
     /// </summary>
     void UpdateTime()
     {
-        if (IsGameOver)
+        if (IsGameOver || !IsGameStarted)
             return;
 
         if (minutes == 0 && seconds == 0)
@@ -417,12 +418,11 @@ public class GameController : MonoBehaviourPunCallbacks
             switch (MyTeam)
             {
                 case Team.BLUE:
-                    // The Color constructor takes channel values from 0 to 1, so anything above 1
-                    // saturates that channel.
-                    SetLoserText(new Color(0, 2, 255, 255));
+                    // Color32 takes channel values from 0 to 255.
+                    SetLoserText(new Color32(0, 2, 255, 255));
                     break;
                 case Team.YELLOW:
-                    SetWinnerText(new Color(255, 185, 0, 255));
+                    SetWinnerText(new Color32(255, 185, 0, 255));
                     break;
                 default:
                     break;
@@ -433,10 +433,10 @@ public class GameController : MonoBehaviourPunCallbacks
             switch (MyTeam)
             {
                 case Team.BLUE:
-                    SetWinnerText(new Color(0, 2, 255, 255));
+                    SetWinnerText(new Color32(0, 2, 255, 255));
                     break;
                 case Team.YELLOW:
-                    SetLoserText(new Color(255, 185, 0, 255));
+                    SetLoserText(new Color32(255, 185, 0, 255));
                     break;
                 default:
                     break;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (not the real one): Vector3, Quaternion and Color, with the
+// Stand-in for the Unity engine (not the real one): Vector3, Quaternion, Color and Color32, with the
 // members that the game's scripts call.
 using System;
 
@@ -170,5 +170,14 @@ namespace UnityEngine
         public static Color yellow => new Color(1, 0.92f, 0.016f, 1);
         public static Color red => new Color(1, 0, 0, 1);
         public static Color white => new Color(1, 1, 1, 1);
+    }
+
+    public struct Color32
+    {
+        public byte r, g, b, a;
+
+        public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+
+        public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
     }
 }

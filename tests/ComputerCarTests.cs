@@ -57,6 +57,8 @@ public class ComputerCarTests : Play
     [Fact]
     public void StopsWhenTheMatchEnds()
     {
+        game.Ball.transform.position = new Vector3(50, 0, 50);
+        Host.Advance(4);
         game.TimeInSeconds = 0.01f;
         Host.Advance(0.06f);
         Assert.True(game.IsGameOver);

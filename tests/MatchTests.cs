@@ -31,7 +31,7 @@ public class MatchTests : Play
             Assert.NotEqual(count, game.TextTimer.text);
             Host.Advance(0.02f);
             Assert.Equal(count, game.TextTimer.text);
-            if (count == "2") Assert.Equal("04:58", game.TextGameTime.text);
+            if (count == "2") Assert.Equal(300, game.TimeInSeconds);
         }
         Assert.False(game.IsGameStarted);
         Host.Advance(0.5f);
@@ -62,7 +62,7 @@ public class MatchTests : Play
         Assert.True(Host.Playing(Field<ParticleSystem>(game, "ExplosionRed")) && Host.Playing(Field<ParticleSystem>(game, "SparksRed")) && Host.Playing(Field<ParticleSystem>(game, "TrailRed")));
         Goal("GoalA");
 
-        Host.Advance(297);
+        Host.Advance(300.5f);
         Assert.Equal("00:00", game.TextGameTime.text);
         Assert.Equal("WIN", game.TextResults.text);
         Assert.True(Host.Active(game.Results));
@@ -84,10 +84,10 @@ public class MatchTests : Play
     }
 
     [Theory]
-    [InlineData(2, 1, "WIN", 255f)]
-    [InlineData(0, 1, "LOSE", 255f)]
+    [InlineData(2, 1, "WIN", 185 / 255f)]
+    [InlineData(0, 1, "LOSE", 185 / 255f)]
     [InlineData(1, 1, "DRAW", 1f)]
-    public void ResultFollowsTheScoreForTheYellowPlayer(int a, int b, string result, float red)
+    public void ResultFollowsTheScoreForTheYellowPlayer(int a, int b, string result, float green)
     {
         var game = Arcade();
         Host.Advance(4);
@@ -96,7 +96,7 @@ public class MatchTests : Play
         game.TimeInSeconds = 0.01f;
         Host.Advance(0.04f);
         Assert.Equal(result, game.TextResults.text);
-        Assert.Equal(red, game.TextResults.color.r);
+        Assert.Equal(green, game.TextResults.color.g, 3);
     }
 
     [Fact]

@@ -101,10 +101,10 @@ public class OnlineMatchTests : Play
     [Theory]
     [InlineData(6, 2, Team.YELLOW, 2, 2)]
     [InlineData(6, 3, Team.BLUE, 3, 3)]
-    [InlineData(6, 5, Team.BLUE, 3, 5)]
+    [InlineData(6, 5, Team.BLUE, 5, 5)]
     [InlineData(4, 1, Team.YELLOW, 1, 1)]
-    [InlineData(4, 2, Team.BLUE, 3, 2)]
-    [InlineData(2, 1, Team.BLUE, 3, 1)]
+    [InlineData(4, 2, Team.BLUE, 3, 3)]
+    [InlineData(2, 1, Team.BLUE, 3, 3)]
     public void JoiningClientsTeamAndSlot(byte maxPlayers, int cars, Team team, int slot, int held)
     {
         var game = Join(maxPlayers, cars);
