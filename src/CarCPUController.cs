@@ -197,9 +197,9 @@ public class CarCPUController : MonoBehaviour
         {
             return;
         }
-        // The 0.30 radius is tighter than the 0.5 jump radius, so within 0.30 the car heads for
-        // the goal; once the match is over, FollowBall stops the agent.
-        if (!gameController.IsGameOver && Vector3.Distance(transform.position, Target.transform.position) < 0.30f)
+        // Within the 0.5 jump radius the car heads for the goal, set here before Jump switches the
+        // agent off; once the match is over, FollowBall stops the agent.
+        if (!gameController.IsGameOver && Vector3.Distance(transform.position, Target.transform.position) < 0.5f)
         {
             Agent.SetDestination(new Vector3(GoalTarget.transform.position.x, 0, GoalTarget.transform.position.z));
         }
@@ -212,9 +212,11 @@ public class CarCPUController : MonoBehaviour
     {
         if (gameController.IsGameOver || Target == null)
         {
+            FrontLeftWheelCollider.motorTorque = 0;
+            FrontRightWheelCollider.motorTorque = 0;
             return;
         }
-        // Full forward torque is applied at all times; speed and direction come from the agent.
+        // Full forward torque is applied while the match runs; speed and direction come from the agent.
         FrontLeftWheelCollider.motorTorque = 1 * MotorForce;
         FrontRightWheelCollider.motorTorque = 1 * MotorForce;
     }

@@ -38,6 +38,15 @@ public class ComputerCarTests : Play
     }
 
     [Fact]
+    public void ClosingInOnTheBallTurnsForTheGoalAsItJumps()
+    {
+        game.Ball.transform.position = new Vector3(2, 0, 1);
+        Cpu.transform.position = new Vector3(2.7f, 0, 1);
+        while (Agent.enabled) Step();
+        Assert.Equal(new Vector3(0, 0, -10), Host.Destination(Agent));
+    }
+
+    [Fact]
     public void NitroRunsWhileEnergyLastsAndAddEnergyCaps()
     {
         Cpu.CarEnergy = 10;
