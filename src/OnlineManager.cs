@@ -10,6 +10,9 @@ public class OnlineManager : MonoBehaviourPunCallbacks
     public Text OnlineStatus;
     [SerializeField]
     private int MaxPlayersPerRoom = 6;
+    // The lobby's rooms by name; each room list update brings only the rooms that changed.
+    private Dictionary<string, RoomInfo> CachedRoomList = new Dictionary<string, RoomInfo>();
+    private string RoomToJoin;
 
     private void Awake()
     {
@@ -129,6 +132,7 @@ public class OnlineManager : MonoBehaviourPunCallbacks
         Debug.Log(roomName);
         if (!string.IsNullOrEmpty(roomName))
         {
+            RoomToJoin = roomName;
             PhotonNetwork.JoinRoom(roomName);
         }
     }
@@ -145,6 +149,8 @@ public class OnlineManager : MonoBehaviourPunCallbacks
     public override void OnJoinedLobby()
     {
         ShowStatus("Connected to Lobby");
+        // Joining the lobby brings the whole list again.
+        CachedRoomList.Clear();
         MainMenuCtrl.ActivateBtnsCreateJoinRoom();
     }
 
@@ -171,15 +177,24 @@ public class OnlineManager : MonoBehaviourPunCallbacks
     public override void OnJoinRoomFailed(short returnCode, string message)
     {
         Debug.Log("Message: " + message);
-        ShowStatus(string.Format("Fail joining room:  {0}", MainMenuCtrl.InputRoomName.text));
+        ShowStatus(string.Format("Fail joining room:  {0}", RoomToJoin));
     }
 
     public override void OnRoomListUpdate(List<RoomInfo> roomList)
     {
-        // The whole list is rebuilt from each update that arrives.
+        // The whole list is rebuilt from the cached rooms, updated with the changed and removed
+        // rooms of each update that arrives.
         MainMenuCtrl.CleanListRooms();
         
         foreach(RoomInfo room in roomList)
+        {
+            if (room.RemovedFromList)
+                CachedRoomList.Remove(room.Name);
+            else
+                CachedRoomList[room.Name] = room;
+        }
+
+        foreach(RoomInfo room in CachedRoomList.Values)
         {
             MainMenuCtrl.AddItemListRooms(new ItemInfo
             {

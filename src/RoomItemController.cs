@@ -48,6 +48,7 @@ public class RoomItemController : MonoBehaviour
             if(MyItemInfo != null)
             {
                 OM.JoinGame(MyItemInfo.Name);
+                IsGameJoined = true;
             }
         }
     }

@@ -61,12 +61,21 @@ namespace UnityEngine
         public static Vector3? Destination(UnityEngine.AI.NavMeshAgent agent) => agent.destination;
         public static bool Playing(ParticleSystem particles) => particles.playing;
 
-        // Photon's other clients: a room on the server's list, a player entering the current room,
-        // and an object instantiated by another player.
+        // Photon's other clients: a room opened on or closed off the server's list, a player entering
+        // the current room, and an object instantiated by another player.
         public static void OpenRoom(string name, byte maxPlayers, byte players)
         {
-            PhotonNetwork.rooms.Add(new Room { Name = name, MaxPlayers = maxPlayers, PlayerCount = players });
-            PhotonNetwork.QueueRoomList();
+            var room = new Room { Name = name, MaxPlayers = maxPlayers, PlayerCount = players };
+            PhotonNetwork.rooms.Add(room);
+            PhotonNetwork.QueueRoomList(room);
+        }
+
+        public static void CloseRoom(string name)
+        {
+            var room = PhotonNetwork.rooms.Find(r => r.Name == name);
+            PhotonNetwork.rooms.Remove(room);
+            room.RemovedFromList = true;
+            PhotonNetwork.QueueRoomList(room);
         }
 
         public static void AddPlayer(string nickName)

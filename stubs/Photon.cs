@@ -28,6 +28,7 @@ namespace Photon.Realtime
         public string Name { get; internal set; }
         public byte PlayerCount { get; internal set; }
         public byte MaxPlayers { get; internal set; }
+        public bool RemovedFromList { get; internal set; }
     }
 
     public class Room : RoomInfo { }
@@ -99,9 +100,11 @@ namespace Photon.Pun
 
         internal static void Queue(Action<MonoBehaviourPunCallbacks> callback) => callbacks.Add(callback);
 
-        internal static void QueueRoomList()
+        // The lobby's room list: every visible room when the client joins it, later only the rooms
+        // that changed, a room that is gone flagged RemovedFromList.
+        internal static void QueueRoomList(params Room[] changed)
         {
-            var list = new List<RoomInfo>(rooms.Where(r => r.visible));
+            var list = new List<RoomInfo>((changed.Length > 0 ? changed : rooms.ToArray()).Where(r => r.visible));
             if (inLobby) Queue(c => c.OnRoomListUpdate(list));
         }
 

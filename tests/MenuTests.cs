@@ -105,6 +105,10 @@ public class MenuTests : Play
         Assert.True(first == null);
         var entries = menu.RoomItemList.Where(i => i).ToList();
         Assert.Equal(new[] { "Friday", "Later" }, entries.Select(i => Text(i.transform, 0)));
+        Host.CloseRoom("Later");
+        Step();
+        entries = menu.RoomItemList.Where(i => i).ToList();
+        Assert.Equal("Friday", Text(entries.Single().transform, 0));
 
         menu.BtnJoinGameAction();
         Step();
@@ -223,7 +227,7 @@ public class MenuTests : Play
         {
             online.JoinGame(name);
             Step();
-            Assert.Equal("Fail joining room:  typed", Status);
+            Assert.Equal("Fail joining room:  " + name, Status);
             Assert.False(PhotonNetwork.InRoom);
         }
     }
