@@ -50,6 +50,7 @@ public class CarArcadeController : MonoBehaviour {
     }
 
     private void GetInputs()    {
+        SpeedInput = 0f;   //без ввода машина не разгоняется
         if (Input.GetAxis("Vertical") > 0)  {
             // Axis -1..1 becomes force: full throttle gives 8 * 1000 = 8000, full reverse -4000.
             SpeedInput = Input.GetAxis("Vertical") * ForwardAcc * 1000f;   //ускорение машины вперед

@@ -463,9 +463,8 @@ public class CarController : MonoBehaviourPunCallbacks
         {
             VerticalInput = Input.GetAxis(VERTICAL);
         }
-        // GetKeyDown is true only in the frame the key is pressed, so the brake acts on at most
-        // one step per press.
-        IsBreaking = Input.GetKeyDown(KeyCode.LeftControl);
+        // The brake holds while its own key is held; LeftControl is the jump.
+        IsBreaking = Input.GetKey(KeyCode.LeftShift);
     }
     private void HandleSteering()
     {
@@ -496,7 +495,7 @@ public class CarController : MonoBehaviourPunCallbacks
        // "tire" are turned 180 degrees about Y so they face outward.
        if(WheelTransform.name.Contains("left")&& WheelTransform.name.Contains("tire"))
         {
-            WheelTransform.Rotate(rot.x, -180, rot.z);    
+            WheelTransform.Rotate(0, -180, 0);    
         }
     }
     #endregion

@@ -54,9 +54,9 @@ public class CarRayHitBall : MonoBehaviour
                     // reversing into the ball pulls it toward the car.
                     hit.transform.GetComponent<Rigidbody>().AddForce(directionBall * ZVelocity * 14000, ForceMode.Force);
 
-                    // Hit2 plays only while Hit1 is silent, so the push sound never overlaps the
-                    // impact sound.
-                    if(!Hit1.isPlaying)
+                    // Hit2 plays only while Hit1 and Hit2 are silent, so the push sound never overlaps
+                    // the impact sound and plays through.
+                    if(!Hit1.isPlaying && !Hit2.isPlaying)
                     {
                         Hit2.Play();
                     }

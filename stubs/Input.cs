@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { LeftControl, Space, U, R }
+    public enum KeyCode { LeftControl, LeftShift, Space, U, R }
 
     public enum TouchPhase { Began }
 

@@ -47,10 +47,13 @@ public class CarTests : Play
         Step();
         Assert.Equal(10, Wheel("FrontLeft").motorTorque);
 
-        Host.Key(KeyCode.LeftControl, true);
+        Host.Key(KeyCode.LeftShift, true);
+        Step();
         Step();
         Assert.Equal(10, Wheel("RearRight").brakeTorque);
         Assert.Equal(10, Wheel("FrontLeft").brakeTorque);
+        Host.Key(KeyCode.LeftShift, false);
+        Host.Key(KeyCode.LeftControl, true);
         Step();
         Assert.Equal(0, Wheel("RearRight").brakeTorque);
 

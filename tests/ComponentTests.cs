@@ -25,6 +25,10 @@ public class ComponentTests : Play
         Host.Axis("Vertical", 1);
         Host.Advance(0.1f);
         Assert.Equal(4 * 8000 * 0.02f, body.velocity.z, 1);
+        Host.Axis("Vertical", 0);
+        Host.Advance(0.04f);
+        Assert.Equal(5 * 8000 * 0.02f, body.velocity.z, 1);
+        Host.Axis("Vertical", 1);
         Host.Axis("Horizontal", 1);
         Host.Advance(0.1f);
         Assert.Equal(18, car.transform.eulerAngles.y, 2);
