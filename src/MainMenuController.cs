@@ -145,7 +145,7 @@ public class MainMenuController : MonoBehaviour
                 TypeItem = TypeItemInfo.JOIN,
                 Name = iteminfo.Name,
                 PlayerCount = iteminfo.PlayerCount,
-                MaxPlayers = Byte.Parse(iteminfo.MaxPlayers.ToString())
+                MaxPlayers = iteminfo.MaxPlayers
             };
 
             item.transform.GetChild(0).GetComponent<Text>().text = iteminfo.Name;
