@@ -6,13 +6,13 @@ public class ComponentTests : Play
 {
     static CarArcadeController ArcadeCar(out Rigidbody body)
     {
-        var ground = new GameObject { layer = 8 };
+        var ground = new GameObject { layer = Scenes.FieldLayer };
         Host.Box(ground, new Vector3(20, 1, 20)).transform.position = new Vector3(0, -0.5f, 0);
         var car = Scenes.Obj("ArcadeCar", null, "Untagged", new Vector3(0, 0.3f, 0)).AddComponent<CarArcadeController>();
         body = Scenes.Obj("Sphere", car.transform, "Untagged", car.transform.position).AddComponent<Rigidbody>();
         Scenes.Set(car, "RB", body);
         car.GroundRayPoint = car.transform;
-        car.Driveable = 1 << 8;
+        car.Driveable = 1 << Scenes.FieldLayer;
         Step();
         return car;
     }
