@@ -127,36 +127,12 @@ namespace UnityEngine
             return v + q.w * t + Vector3.Cross(u, t);
         }
 
-        // The rotation whose forward is `forward` and whose up leans to world up.
+        // The rotation whose forward is `forward` and whose up leans to world up: a yaw, then a pitch.
         internal static Quaternion LookRotation(Vector3 forward)
         {
             Vector3 f = forward.normalized;
-            Vector3 r = Vector3.Cross(Vector3.up, f).normalized;
-            if (r.magnitude < 0.5f) return FromToRotation(new Vector3(0, 0, 1), f);
-            Vector3 u = Vector3.Cross(f, r);
-            float trace = r.x + u.y + f.z;
-            Quaternion q;
-            if (trace > 0)
-            {
-                float s = (float)Math.Sqrt(trace + 1) * 2;
-                q = new Quaternion((u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s);
-            }
-            else if (r.x > u.y && r.x > f.z)
-            {
-                float s = (float)Math.Sqrt(1 + r.x - u.y - f.z) * 2;
-                q = new Quaternion(0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s);
-            }
-            else if (u.y > f.z)
-            {
-                float s = (float)Math.Sqrt(1 + u.y - r.x - f.z) * 2;
-                q = new Quaternion((u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s);
-            }
-            else
-            {
-                float s = (float)Math.Sqrt(1 + f.z - r.x - u.y) * 2;
-                q = new Quaternion((f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s);
-            }
-            return Normalize(q);
+            double deg = 180 / Math.PI;
+            return Euler(new Vector3((float)(-Math.Asin(Math.Clamp(f.y, -1, 1)) * deg), (float)(Math.Atan2(f.x, f.z) * deg), 0));
         }
     }
 
